@@ -259,13 +259,13 @@ public sealed class SylaRixInstaller : Form
         try
         {
             Directory.CreateDirectory(temporary);
-            TalriRio.Manifest remote = TalriRio.ClientFiles.GetManifest("https://downloads.example/updates");
+            TalriRio.Manifest remote = TalriRio.ClientFiles.GetManifest(TalriRio.ClientFiles.UpdateBase);
             TalriRio.FileEntry executable = TalriRio.ClientFiles.Find(remote, "SylaRixClient/Main.exe");
             Report("Baixando os arquivos principais", "Versão " + remote.version, 2);
             // Progress bands add up to 100: core download 2–10, data download 10–54, core unpack
             // 54–58, data unpack 58–88, copy 88–99, then 100 at the end.
-            TalriRio.ClientFiles.Download("https://downloads.example/updates/pc-core.zip", coreZip, (done, total)=>Report("Baixando os arquivos principais", Bytes(done) + " / " + Bytes(total), 2+Percent(done,total,8)), token);
-            TalriRio.ClientFiles.Download("https://downloads.example/updates/data.zip", dataZip, (done, total)=>Report("Baixando os dados do jogo", Bytes(done) + " / " + Bytes(total), 10+Percent(done,total,44)), token);
+            TalriRio.ClientFiles.Download(TalriRio.ClientFiles.UpdateBase + "/pc-core.zip", coreZip, (done, total)=>Report("Baixando os arquivos principais", Bytes(done) + " / " + Bytes(total), 2+Percent(done,total,8)), token);
+            TalriRio.ClientFiles.Download(TalriRio.ClientFiles.UpdateBase + "/data.zip", dataZip, (done, total)=>Report("Baixando os dados do jogo", Bytes(done) + " / " + Bytes(total), 10+Percent(done,total,44)), token);
             TalriRio.ClientFiles.Extract(coreZip, "SylaRix-PC/", extracted, null, (done, total, name)=>Report("Preparando arquivos principais", name, 54+Percent(done,total,4)), token);
             // The core package's Main.exe is checked against the manifest entry before the much
             // larger data package is unpacked, so a mismatch fails early.
@@ -277,7 +277,7 @@ public sealed class SylaRixInstaller : Form
             if (!TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(materializedData,"SylaRixClient/Main.exe"), executable)) throw new InvalidDataException("Executável de atualização inválido.");
             // The version file is read again after all downloads, so a release published
             // mid-install aborts rather than mixing files from two versions.
-            if (TalriRio.ClientFiles.GetString("https://downloads.example/updates/version.txt").Trim()!=remote.version) throw new InvalidDataException("Uma atualização nova foi publicada. Reinicie a instalação.");
+            if (TalriRio.ClientFiles.GetString(TalriRio.ClientFiles.UpdateBase + "/version.txt").Trim()!=remote.version) throw new InvalidDataException("Uma atualização nova foi publicada. Reinicie a instalação.");
 
             Directory.CreateDirectory(folder);
             TalriRio.ClientFiles.CopyTree(extracted, folder, (done, total, name)=>Report("Instalando o SylaRix", done + " / " + total + " arquivos • " + name, 88+Percent(done,total,11)), token);

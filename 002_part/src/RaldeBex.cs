@@ -203,7 +203,7 @@ public sealed class RaldeBex : Form {
         bool online = await Task.Factory.StartNew(() => {
             using (TcpClient client = new TcpClient()) {
                 try {
-                    IAsyncResult result = client.BeginConnect("game-portal.example", 63000, null, null);
+                    IAsyncResult result = client.BeginConnect(TalriRio.ClientFiles.GameHost, 63000, null, null);
                     // The server counts as offline if the TCP connect does not finish within 1.5
                     // seconds. Any error during the connect counts as offline too.
                     if (!result.AsyncWaitHandle.WaitOne(1500)) return false;
@@ -278,7 +278,7 @@ public sealed class RaldeBex : Form {
     private bool UpdateClient(bool fullRepair, CancellationToken token) {
         TalriRio.ClientFiles.CleanLegacyDistribution(folder);
         TalriRio.Manifest manifest = TalriRio.ClientFiles
-            .GetManifest("https://game-portal.example/updates");
+            .GetManifest(TalriRio.ClientFiles.UpdateBase);
         TalriRio.Manifest local = TalriRio.ClientFiles.LoadLocalManifest(folder);
         string target = Path.Combine(folder, "Data");
         string versionFile = Path.Combine(folder, ".sylarix_data_version");
@@ -362,7 +362,7 @@ public sealed class RaldeBex : Form {
                 // and baseDone moves on after each file.
                 long fileBase = baseDone;
                 TalriRio.ClientFiles.Download(TalriRio.ClientFiles.FileUrl(
-                    "https://game-portal.example/updates", file.path), temp,
+                    TalriRio.ClientFiles.UpdateBase, file.path), temp,
                     delegate(long done, long size) {
                         // The download phase covers 10% to 85%, weighted by bytes across all
                         // changed files. For example, with 200 bytes in total, 100 bytes from
@@ -378,7 +378,7 @@ public sealed class RaldeBex : Form {
             // The published version is checked again before applying, so files from
             // a release replaced during the download are never mixed in.
             if (TalriRio.ClientFiles.GetString(
-                    "https://game-portal.example/updates/version.txt").Trim() != manifest.version)
+                    TalriRio.ClientFiles.UpdateBase + "/version.txt").Trim() != manifest.version)
                 throw new InvalidDataException("Nova versão publicada durante o download. Tente novamente.");
             for (int i = 0; i < changed.Count; i++) {
                 token.ThrowIfCancellationRequested();

@@ -22,8 +22,10 @@ namespace TalriRio
     }
     public static class ClientFiles
     {
-        public const string UpdateBase="https://game-server.example/updates";
-        public const string GameHost="game-server.example";
+        // SYLARIX_UPDATE_BASE and SYLARIX_GAME_HOST point the programs at another update server
+        // and game host.
+        public static readonly string UpdateBase=Environment.GetEnvironmentVariable("SYLARIX_UPDATE_BASE")??"https://game-server.example/updates";
+        public static readonly string GameHost=Environment.GetEnvironmentVariable("SYLARIX_GAME_HOST")??"game-server.example";
         /// <summary>
         /// Raises the serializer limit to 20 MiB, since a manifest with thousands of entries would
         /// exceed the default.
