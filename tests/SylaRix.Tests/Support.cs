@@ -43,10 +43,9 @@ static class Web
         using (client) using (NetworkStream stream = client.GetStream())
         {
             StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-            string path = reader.ReadLine().Split(' ')[1];
+            string path = Uri.UnescapeDataString(reader.ReadLine().Split(' ')[1]);
             while (!String.IsNullOrEmpty(reader.ReadLine())) { }
             byte[] body; bool cut;
-            path = Uri.UnescapeDataString(path);
             lock (Routes) { Requests.Add(path); Routes.TryGetValue(path, out body); cut = Short.Contains(path); }
             string head = body == null ? "HTTP/1.1 404 Not Found\r\nContent-Length: 0" : "HTTP/1.1 200 OK\r\nContent-Length: " + body.Length;
             byte[] bytes = Encoding.ASCII.GetBytes(head + "\r\nConnection: close\r\n\r\n");
