@@ -47,9 +47,9 @@ def walk(folder):
 def publish(client):
     """Builds every published document in memory: {url path under /updates/: bytes}."""
     data = os.path.join(client, 'Data')
-    files = []
+    files, docs = [], {}
     for rel in walk(data):
-        with open(os.path.join(data, rel), 'rb') as f: content = f.read()
+        with open(os.path.join(data, rel), 'rb') as f: content = docs['files/' + rel] = f.read()
         files.append({'path': rel, 'size': len(content), 'sha256': hashlib.sha256(content).hexdigest()})
     core = [rel for rel in walk(client) if not rel.startswith('Data/')]
     digest = hashlib.sha256()
@@ -57,14 +57,12 @@ def publish(client):
         with open(os.path.join(client, rel), 'rb') as f: digest.update(rel.encode() + b'\0' + hashlib.sha256(f.read()).digest())
     digest.update(json.dumps(files).encode())
     version = digest.hexdigest()[:12]
-    docs = {'manifest.json': json.dumps({'version': version, 'files': files}).encode(), 'version.txt': version.encode()}
+    docs.update({'manifest.json': json.dumps({'version': version, 'files': files}).encode(), 'version.txt': version.encode()})
     for name, prefix, root, rels in (('data.zip', 'Data/', data, [f['path'] for f in files]), ('pc-core.zip', 'SylaRix-PC/', client, core)):
         buffer = io.BytesIO()
         with zipfile.ZipFile(buffer, 'w', zipfile.ZIP_DEFLATED) as z:
             for rel in rels: z.write(os.path.join(root, rel), prefix + rel)
         docs[name] = buffer.getvalue()
-    for entry in files:
-        with open(os.path.join(data, entry['path']), 'rb') as f: docs['files/' + entry['path']] = f.read()
     return version, docs
 
 

@@ -11,8 +11,9 @@ static class GameClient
     {
         using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Webzen\Mu\Config"))
         {
-            object resolution = key == null ? null : key.GetValue("Resolution"), window = key == null ? null : key.GetValue("WindowMode"), language = key == null ? null : key.GetValue("LangSelection");
-            File.AppendAllText("Main.log", "Resolution=" + resolution + " WindowMode=" + window + " LangSelection=" + language + Environment.NewLine);
+            string line = "";
+            foreach (string name in new[] { "Resolution", "WindowMode", "LangSelection" }) line += name + "=" + (key == null ? null : key.GetValue(name)) + " ";
+            File.AppendAllText("Main.log", line.TrimEnd() + Environment.NewLine);
         }
     }
 }

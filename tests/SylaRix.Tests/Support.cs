@@ -24,6 +24,7 @@ static class Web
     public static readonly HashSet<string> Short = new HashSet<string>();
     public static readonly List<string> Requests = new List<string>();
     public static string Root;
+    static int published;
 
     // Both programs read SYLARIX_UPDATE_BASE and SYLARIX_GAME_HOST once, so they are set before any test runs.
     [ModuleInitializer]
@@ -65,7 +66,7 @@ static class Web
     {
         string data = Path.Combine(client, "Data");
         Manifest manifest = new Manifest { files = Files(data).Select(rel => new FileEntry { path = rel, size = new FileInfo(Path.Combine(data, rel)).Length, sha256 = ClientFiles.Hash(Path.Combine(data, rel)) }).ToList() };
-        manifest.version = ClientFiles.Hash(Write(Path.Combine(Given.Folder(), "files.json"), ClientFiles.Json.Serialize(manifest.files))).Substring(0, 12);
+        manifest.version = "v" + ++published;
         lock (Routes) { Requests.Clear(); }
         Serve("/updates/manifest.json", ClientFiles.Json.Serialize(manifest));
         Serve("/updates/version.txt", manifest.version);
@@ -126,8 +127,7 @@ static class Given
     /// <summary>Runs a private method, rethrowing what it throws.</summary>
     public static object Call(object target, string name, params object[] args)
     {
-        Type type = target as Type ?? target.GetType();
-        try { return type.GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(target is Type ? null : target, args); }
+        try { return target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args); }
         catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
     }
 
