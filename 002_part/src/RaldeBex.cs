@@ -330,11 +330,12 @@ public sealed class RaldeBex : Form {
             if (fullRepair && !missing) missing = !TalriRio.ClientFiles.Matches(current, file);
             if (versionDiffers || missing) changed.Add(file);
             checkedFiles++;
-            // Verification covers the first 35% of the bar and reports every 150 files only on a
-            // repair. For example, 300 of 600 files checked shows 300 * 35 / 600 = 17%.
+            // Verification covers the first 10% of the bar, the part below the download phase, and
+            // reports every 150 files only on a repair. For example, 300 of 600 files checked shows
+            // 300 * 10 / 600 = 5%.
             if (fullRepair && checkedFiles % 150 == 0) Report("Verificando os arquivos",
                 checkedFiles + " / " + manifest.files.Count,
-                checkedFiles * 35 / manifest.files.Count);
+                checkedFiles * 10 / manifest.files.Count);
         }
         // When nothing needs downloading, the main executable, the saved manifest and the shown
         // version are still brought in line with the published manifest.
