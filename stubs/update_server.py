@@ -21,11 +21,11 @@ ROOT = os.path.dirname(HERE)
 def make_sample(client):
     """A sample client: the game client stand-in, the built launcher, Local/Por and 1000+ data files."""
     game = os.path.join(HERE, 'GameClient', 'bin', 'Debug', 'net48', 'Main.exe')
-    launcher = os.path.join(ROOT, '002_part', 'bin', 'Debug', 'net48', 'RaldeBex.exe')
+    launcher = os.path.join(ROOT, 'RaldeBex', 'bin', 'Debug', 'net48', 'RaldeBex.exe')
     for built in (game, launcher):
         if not os.path.exists(built): raise SystemExit('build first (see README): ' + built + ' is missing')
     for target, source in (('Main.exe', game), ('Data/SylaRixClient/Main.exe', game), ('Data/SylaRixClient/RaldeBex.exe', launcher),
-                           ('launcher-assets/SylaRix-Loading.png', os.path.join(ROOT, '001_TalriRio', 'src', 'SylaRixArt.png'))):
+                           ('launcher-assets/SylaRix-Loading.png', os.path.join(ROOT, 'SylaRixInstaller', 'src', 'SylaRixArt.png'))):
         os.makedirs(os.path.dirname(os.path.join(client, target)), exist_ok=True)
         shutil.copyfile(source, os.path.join(client, target))
     os.makedirs(os.path.join(client, 'Data', 'Local', 'Por'))
