@@ -286,10 +286,10 @@ public sealed class RaldeBex : Form {
         // manifest version is also empty.
         string currentVersion = File.Exists(versionFile) ? File.ReadAllText(versionFile).Trim() : "";
         TalriRio.FileEntry loader = TalriRio.ClientFiles.Find(manifest,
-            "SylaRixClient/Main.exe");
+            TalriRio.ClientFiles.MainPath);
         TalriRio.FileEntry launcher = null;
         foreach (TalriRio.FileEntry candidate in manifest.files) {
-            if (string.Equals(candidate.path, "SylaRixClient/RaldeBex.exe",
+            if (string.Equals(candidate.path, TalriRio.ClientFiles.LauncherPath,
                     StringComparison.OrdinalIgnoreCase))
                 launcher = candidate;
         }
@@ -306,7 +306,7 @@ public sealed class RaldeBex : Form {
             return launcher != null && !TalriRio.ClientFiles.Matches(
                 Path.Combine(folder, "RaldeBex.exe"), launcher) &&
                 TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(
-                target, "SylaRixClient/RaldeBex.exe"), launcher);
+                target, TalriRio.ClientFiles.LauncherPath), launcher);
         }
         Dictionary<string, TalriRio.FileEntry> localFiles =
             new Dictionary<string, TalriRio.FileEntry>(StringComparer.OrdinalIgnoreCase);
@@ -346,7 +346,7 @@ public sealed class RaldeBex : Form {
             return launcher != null && !TalriRio.ClientFiles.Matches(
                 Path.Combine(folder, "RaldeBex.exe"), launcher) &&
                 TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(target,
-                "SylaRixClient/RaldeBex.exe"), launcher);
+                TalriRio.ClientFiles.LauncherPath), launcher);
         }
         // The staging folder gets a unique name per run, and the finally block removes it on
         // success, failure or cancellation. Any cleanup error there is ignored.
@@ -401,7 +401,7 @@ public sealed class RaldeBex : Form {
             return launcher != null && !TalriRio.ClientFiles.Matches(
                 Path.Combine(folder, "RaldeBex.exe"), launcher) &&
                 TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(target,
-                "SylaRixClient/RaldeBex.exe"), launcher);
+                TalriRio.ClientFiles.LauncherPath), launcher);
         } finally {
             try { if (Directory.Exists(staging)) Directory.Delete(staging, true); } catch { }
         }
@@ -453,7 +453,7 @@ public sealed class RaldeBex : Form {
         // raised when that process has already gone.
         try { Process.GetProcessById(priorPid).WaitForExit(15000); } catch { }
         string source = TalriRio.ClientFiles.Inside(Path.Combine(folder, "Data"),
-            "SylaRixClient/RaldeBex.exe");
+            TalriRio.ClientFiles.LauncherPath);
         string target = Path.Combine(folder, "RaldeBex.exe");
         // The helper retries up to 20 times, 500 ms apart (about 10 seconds), while the target
         // file is still locked. It gives up silently after that, without starting anything.

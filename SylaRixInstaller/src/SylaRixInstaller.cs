@@ -260,7 +260,7 @@ public sealed class SylaRixInstaller : Form
         {
             Directory.CreateDirectory(temporary);
             TalriRio.Manifest remote = TalriRio.ClientFiles.GetManifest(TalriRio.ClientFiles.UpdateBase);
-            TalriRio.FileEntry executable = TalriRio.ClientFiles.Find(remote, "SylaRixClient/Main.exe");
+            TalriRio.FileEntry executable = TalriRio.ClientFiles.Find(remote, TalriRio.ClientFiles.MainPath);
             Report("Baixando os arquivos principais", "Versão " + remote.version, 2);
             // Progress bands add up to 100: core download 2–10, data download 10–54, core unpack
             // 54–58, data unpack 58–88, copy 88–99, then 100 at the end.
@@ -274,7 +274,7 @@ public sealed class SylaRixInstaller : Form
             string materializedData = Path.Combine(extracted,"Data"); Directory.CreateDirectory(materializedData);
             TalriRio.ClientFiles.Extract(dataZip, "Data/", materializedData, remote, (done, total, name)=>Report("Verificando os dados do jogo", done + " / " + total + " arquivos • " + name, 58+Percent(done,total,30)), token);
             if (!Directory.Exists(Path.Combine(materializedData,"Local","Por"))) throw new InvalidDataException("Idioma português ausente no pacote.");
-            if (!TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(materializedData,"SylaRixClient/Main.exe"), executable)) throw new InvalidDataException("Executável de atualização inválido.");
+            if (!TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(materializedData,TalriRio.ClientFiles.MainPath), executable)) throw new InvalidDataException("Executável de atualização inválido.");
             // The version file is read again after all downloads, so a release published
             // mid-install aborts rather than mixing files from two versions.
             if (TalriRio.ClientFiles.GetString(TalriRio.ClientFiles.UpdateBase + "/version.txt").Trim()!=remote.version) throw new InvalidDataException("Uma atualização nova foi publicada. Reinicie a instalação.");
