@@ -285,7 +285,7 @@ public sealed class RaldeBex : Form {
         // An absent version file reads as an empty string, so the quick path is skipped unless the
         // manifest version is also empty.
         string currentVersion = File.Exists(versionFile) ? File.ReadAllText(versionFile).Trim() : "";
-        TalriRio.FileEntry loader = TalriRio.ClientFiles.Find(manifest,
+        TalriRio.FileEntry executable = TalriRio.ClientFiles.Find(manifest,
             TalriRio.ClientFiles.MainPath);
         TalriRio.FileEntry launcher = null;
         foreach (TalriRio.FileEntry candidate in manifest.files) {
@@ -296,9 +296,9 @@ public sealed class RaldeBex : Form {
         // A quick start relies on the versioned local manifest and the game's entry point;
         // the complete Data tree is checked only for a first installation or a repair.
         if (!fullRepair && currentVersion == manifest.version && local != null &&
-                TalriRio.ClientFiles.Matches(Path.Combine(folder, "Main.exe"), loader) &&
+                TalriRio.ClientFiles.Matches(Path.Combine(folder, "Main.exe"), executable) &&
                 Directory.Exists(Path.Combine(target, "Local", "Por"))) {
-            versionUpdate(manifest.version);
+            ShowVersion(manifest.version);
             Report("Cliente atualizado e pronto.", "Versão " + manifest.version, 100);
             // A launcher swap is requested only when the manifest lists a launcher, the running
             // copy differs from it, and the copy under Data already matches it. A Data copy that
@@ -342,7 +342,7 @@ public sealed class RaldeBex : Form {
         if (changed.Count == 0) {
             TalriRio.ClientFiles.SyncMain(folder, manifest);
             TalriRio.ClientFiles.SaveManifest(folder, manifest);
-            versionUpdate(manifest.version);
+            ShowVersion(manifest.version);
             return launcher != null && !TalriRio.ClientFiles.Matches(
                 Path.Combine(folder, "RaldeBex.exe"), launcher) &&
                 TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(target,
@@ -397,7 +397,7 @@ public sealed class RaldeBex : Form {
             }
             TalriRio.ClientFiles.SyncMain(folder, manifest);
             TalriRio.ClientFiles.SaveManifest(folder, manifest);
-            versionUpdate(manifest.version);
+            ShowVersion(manifest.version);
             return launcher != null && !TalriRio.ClientFiles.Matches(
                 Path.Combine(folder, "RaldeBex.exe"), launcher) &&
                 TalriRio.ClientFiles.Matches(TalriRio.ClientFiles.Inside(target,
@@ -407,7 +407,7 @@ public sealed class RaldeBex : Form {
         }
     }
 
-    private void versionUpdate(string text) {
+    private void ShowVersion(string text) {
         if (IsDisposed || !IsHandleCreated) return;
         BeginInvoke(new Action(delegate {
             version.Text = "Versão local: " + text;
