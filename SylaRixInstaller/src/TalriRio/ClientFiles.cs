@@ -169,8 +169,8 @@ namespace TalriRio
                     // before the path is validated. An archive that carries anything else is
                     // rejected as a whole.
                     if(!name.StartsWith(prefix,StringComparison.OrdinalIgnoreCase)) throw new InvalidDataException("Entrada fora da pasta esperada: "+name);
-                    string rel=SafeRelative(name.Substring(prefix.Length)),output=Inside(outputRoot,rel);
-                    Directory.CreateDirectory(Path.GetDirectoryName(output));
+                    string rel=SafeRelative(name.Substring(prefix.Length)),destination=Inside(outputRoot,rel);
+                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
                     FileEntry info;
                     bool verify=expected.TryGetValue(rel,out info);
                     // A duplicate is refused because the second copy would silently overwrite the
@@ -178,7 +178,7 @@ namespace TalriRio
                     if(!seen.Add(rel)) throw new InvalidDataException("Arquivo duplicado no pacote: "+rel);
                     if(verify) present.Add(rel);
                     using(Stream input=e.Open())
-                    using(FileStream output2=new FileStream(output,FileMode.Create,FileAccess.Write,FileShare.None))
+                    using(FileStream output=new FileStream(destination,FileMode.Create,FileAccess.Write,FileShare.None))
                     using(SHA256 sha=verify?SHA256.Create():null)
                     {
                         byte[] buffer=new byte[1024*1024];int read;long written=0;
@@ -189,7 +189,7 @@ namespace TalriRio
                             // once. Entries that are not in the manifest are written without any
                             // check.
                             if(sha!=null) sha.TransformBlock(buffer,0,read,buffer,0);
-                            output2.Write(buffer,0,read);written+=read;
+                            output.Write(buffer,0,read);written+=read;
                         }
                         if(verify)
                         {
