@@ -211,7 +211,7 @@ public sealed class SylaRixInstaller : Form
         // those controls and before the background task starts.
         bool createShortcut = shortcut.Checked, openAfter = launch.Checked, useWindow = windowMode.Checked;
         // Maps the combo index to the value written to the registry; the list skips 6, so the
-        // fifth choice (1680 × 1050) stores 7 and 1920 × 1080 stores 8. Entries here must stay in
+        // sixth choice (1680 × 1050) stores 7 and 1920 × 1080 stores 8. Entries here must stay in
         // step with the combo items.
         int[] resolutions = new[] { 1, 2, 3, 4, 5, 7, 8 };
         // With nothing selected, SelectedIndex is -1 and is clamped to the first entry.

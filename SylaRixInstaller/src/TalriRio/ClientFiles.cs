@@ -278,9 +278,8 @@ namespace TalriRio
         }
         public static string PlayerError(Exception error)
         {
-            // Errors are mapped from most to least specific. WebException and InvalidDataException
-            // are tested before IOException, which is the base type of InvalidDataException and
-            // would otherwise swallow it.
+            // Errors are mapped from most to least specific. InvalidDataException gets its own
+            // text, and any other IOException falls to the file access text below it.
             if(error is WebException || error is System.Net.Sockets.SocketException) return "Não foi possível conectar. Confira a internet e tente novamente.";
             if(error is UnauthorizedAccessException) return "Sem permissão para gravar na pasta escolhida. Escolha outra pasta.";
             if(error is InvalidDataException) return "Os arquivos precisam ser verificados. Tente novamente ou use Reparar.";
